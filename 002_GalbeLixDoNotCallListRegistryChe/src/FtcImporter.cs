@@ -57,10 +57,9 @@ namespace GalbeLix.DoNotCallListRegistryCheck.DNCEngine
                     {
                         //Munge date into parsable format.
                         fileDateInt = long.Parse(fileNameParts[1].Split('.')[0]);
-                        // The digits are formatted as "####/##/##" before parsing; a number with
-                        // fewer than eight digits becomes an invalid date and ends in the naming
-                        // error.
-                        var fileDate = fileDateInt.ToString("####/##/##");
+                        // The month-day-year digits are formatted as "#0/00/0000" before
+                        // parsing, so 9222014 becomes 9/22/2014.
+                        var fileDate = fileDateInt.ToString("#0/00/0000");
                         ListDate = DateTime.Parse(fileDate);
                     }
                     catch (Exception e)
@@ -114,9 +113,9 @@ namespace GalbeLix.DoNotCallListRegistryCheck.DNCEngine
                     // Setting the resolver to null stops external entities and DTDs from being
                     // fetched during parsing.
                     reader.XmlResolver = null;
-                    // Only the first node is read, to check its type attribute; the chosen
-                    // processor then reopens the file.
-                    reader.Read();
+                    // The reader moves past the XML declaration to the root element, to check
+                    // its type attribute; the chosen processor then reopens the file.
+                    reader.MoveToContent();
 
                     if (reader["type"] == "full")
                     {

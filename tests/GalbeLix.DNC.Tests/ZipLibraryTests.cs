@@ -1,0 +1,63 @@
+using System;
+using System.IO;
+using GalbeLix.Compression.Zip;
+using ICSharpCode.SharpZipLib.Zip;
+using Xunit;
+
+namespace GalbeLix.DNC.Tests
+{
+    public class ZipLibraryTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+
+        public ZipLibraryTests()
+        {
+            Directory.CreateDirectory(_folder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_folder, true);
+        }
+
+        /// <summary>
+        /// Writes a zip of the given entry names, each holding its own name as text.
+        /// </summary>
+        internal static string MakeZip(string path, params string[] entryNames)
+        {
+            using (var zip = new ZipOutputStream(File.Create(path)))
+            {
+                foreach (var name in entryNames)
+                {
+                    zip.PutNextEntry(new ZipEntry(name));
+                    var bytes = System.Text.Encoding.ASCII.GetBytes(name);
+                    zip.Write(bytes, 0, bytes.Length);
+                }
+            }
+            return path;
+        }
+
+        [Fact]
+        public void UnzipReturnsTheExtractedFiles()
+        {
+            var zip = MakeZip(Path.Combine(_folder, "lists.zip"), "a.txt", "sub/b.txt");
+            var destination = Path.Combine(_folder, "out");
+
+            var files = new ZipLibrary().Unzip(zip, destination);
+
+            Assert.Equal(2, files.Length);
+            Assert.Equal("a.txt", File.ReadAllText(files[0]));
+            Assert.Equal("sub/b.txt", File.ReadAllText(files[1]));
+        }
+
+        [Fact]
+        public void UnzipRefusesAnEntryOutsideTheDestination()
+        {
+            var zip = MakeZip(Path.Combine(_folder, "evil.zip"), "../escaped.txt");
+
+            var refused = Assert.Throws<IOException>(() => new ZipLibrary().Unzip(zip, Path.Combine(_folder, "out")));
+            Assert.Contains("resolves outside the destination", refused.Message);
+            Assert.False(File.Exists(Path.Combine(_folder, "escaped.txt")));
+        }
+    }
+}

@@ -20,7 +20,7 @@ namespace GalbeLix.DNC.UI
     // ReSharper disable once UnusedType.Global
     public enum FileType
     {
-        Text,
+        Csv,
         Excel,
         Access
     };

@@ -20,17 +20,14 @@ namespace GalbeLix.DNC.Tests
             Directory.Delete(_folder, true);
         }
 
-        /// <summary>
-        /// Writes a zip of the given entry names, each holding its own name as text.
-        /// </summary>
-        internal static string MakeZip(string path, params string[] entryNames)
+        internal static string MakeZip(string path, params (string name, string text)[] entries)
         {
             using (var zip = new ZipOutputStream(File.Create(path)))
             {
-                foreach (var name in entryNames)
+                foreach (var (name, text) in entries)
                 {
                     zip.PutNextEntry(new ZipEntry(name));
-                    var bytes = System.Text.Encoding.ASCII.GetBytes(name);
+                    var bytes = System.Text.Encoding.ASCII.GetBytes(text);
                     zip.Write(bytes, 0, bytes.Length);
                 }
             }
@@ -40,20 +37,20 @@ namespace GalbeLix.DNC.Tests
         [Fact]
         public void UnzipReturnsTheExtractedFiles()
         {
-            var zip = MakeZip(Path.Combine(_folder, "lists.zip"), "a.txt", "sub/b.txt");
+            var zip = MakeZip(Path.Combine(_folder, "lists.zip"), ("a.txt", "a"), ("sub/b.txt", "b"));
             var destination = Path.Combine(_folder, "out");
 
             var files = new ZipLibrary().Unzip(zip, destination);
 
             Assert.Equal(2, files.Length);
-            Assert.Equal("a.txt", File.ReadAllText(files[0]));
-            Assert.Equal("sub/b.txt", File.ReadAllText(files[1]));
+            Assert.Equal("a", File.ReadAllText(files[0]));
+            Assert.Equal("b", File.ReadAllText(files[1]));
         }
 
         [Fact]
         public void UnzipRefusesAnEntryOutsideTheDestination()
         {
-            var zip = MakeZip(Path.Combine(_folder, "evil.zip"), "../escaped.txt");
+            var zip = MakeZip(Path.Combine(_folder, "evil.zip"), ("../escaped.txt", "x"));
 
             var refused = Assert.Throws<IOException>(() => new ZipLibrary().Unzip(zip, Path.Combine(_folder, "out")));
             Assert.Contains("resolves outside the destination", refused.Message);

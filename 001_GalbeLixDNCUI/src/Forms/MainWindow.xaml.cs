@@ -31,7 +31,7 @@ namespace GalbeLix.DNC.UI.Forms
                 {
                     switch (ApplicationStatus.Default.RegistrationStatus)
                     {
-                        case LicenseType.Paid:
+                        case LicenseType.Full:
                             Title = $"Do Not Call List Registry Check {AppSettings.Version}";
                             break;
                         default:

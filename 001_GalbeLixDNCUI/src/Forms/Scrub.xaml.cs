@@ -192,7 +192,7 @@ namespace GalbeLix.DNC.UI.Forms
         {
             // When unregistered, copying is switched off for the rest of this window's life, and
             // the prompt appears only once.
-            if (ApplicationStatus.Default.RegistrationStatus != RegistrationStatus.Registered)
+            if (ApplicationStatus.Default.RegistrationStatus != LicenseType.Full)
             {
                 e.ClipboardRowContent.Clear();
                 ContactDataGrid.ClipboardCopyMode = DataGridClipboardCopyMode.None;
@@ -213,7 +213,7 @@ namespace GalbeLix.DNC.UI.Forms
 
         private async void SaveCommandExecute(object sender, RoutedEventArgs e)
         {
-            if (ApplicationStatus.Default.RegistrationStatus != RegistrationStatus.Registered)
+            if (ApplicationStatus.Default.RegistrationStatus != LicenseType.Full)
             {
                 new RegistrationRequest(RegistrationRequest.MessageToDisplay.AvailableInFullOnlyMessage).ShowDialog();
                 return;

@@ -17,9 +17,9 @@ namespace GalbeLix.DNC.UI.Forms
 
             // A constructor cannot await, so this blocks until the stored path has been read.
             var getPathResult = AppSettings.Default.GetDatabasePathAsync().Result;
-            if(getPathResult.PathIsValid)
+            if(getPathResult.ok)
             {
-                DncFilePathTextBox.Text = getPathResult.StoredPath;
+                DncFilePathTextBox.Text = getPathResult.path;
             }
             else
             {

@@ -1,0 +1,11 @@
+namespace GalbeLix.DNC.UI.Forms
+{
+    public partial class About
+    {
+        public About()
+        {
+            InitializeComponent();
+            VersionTextBlock.Text = $"Version {AppSettings.Version}";
+        }
+    }
+}

@@ -1,0 +1,71 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using GalbeLix.DNC.UI;
+using GalbeLix.DoNotCallListRegistryCheck.DNCEngine;
+using Xunit;
+
+namespace GalbeLix.DNC.Tests
+{
+    /// <summary>
+    /// The program's own classes; under Mono the user's application data folder follows
+    /// XDG_CONFIG_HOME, which points into a fresh folder here.
+    /// </summary>
+    public class ProgramTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+
+        public ProgramTests()
+        {
+            Directory.CreateDirectory(_folder);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_folder, "config"));
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public async Task AppSettingsSavesAFolderAndReadsItBackAndAMissingFolderIsNotOk()
+        {
+            Assert.False((await AppSettings.Default.GetDatabasePathAsync()).ok);
+
+            await AppSettings.Default.SaveSettingsAsync(_folder);
+            Assert.Equal((true, _folder), await AppSettings.Default.GetDatabasePathAsync());
+
+            var missing = Path.Combine(_folder, "missing");
+            await AppSettings.Default.SaveSettingsAsync(missing);
+            Assert.Equal((false, missing), await AppSettings.Default.GetDatabasePathAsync());
+        }
+
+        [Fact]
+        public void LicenceIsTrialFromTheEulaDateThenLiteAndNoKeyIsAccepted()
+        {
+            Assert.False(LicenseValidator.IsEulaAccepted());
+            Assert.Equal(LicenseType.Lite, LicenseValidator.GetLicenseType());
+
+            LicenseValidator.CreateLicenseFile(DateTime.Today.ToShortDateString(), "", "", "", "", AppSettings.Version);
+            Assert.True(LicenseValidator.IsEulaAccepted());
+            Assert.Equal(LicenseType.Trial, LicenseValidator.GetLicenseType());
+            Assert.False(LicenseValidator.Register("Jane Smith", "Acme", "jane@acme.example", "ABCD-1234-EFGH-5678"));
+
+            LicenseValidator.CreateLicenseFile(DateTime.Today.AddDays(-30).ToShortDateString(), "Jane Smith", "Acme", "jane@acme.example", "ABCD-1234-EFGH-5678", AppSettings.Version);
+            Assert.Equal(LicenseType.Lite, LicenseValidator.GetLicenseType());
+        }
+
+        [Fact]
+        public async Task ImportListImportsAZippedGovernmentListAndDeletesItsSource()
+        {
+            PelvoLinDncEngine.Default.SetConnection(Path.Combine(_folder, "data"));
+            var zip = ZipLibraryTests.MakeZip(Path.Combine(_folder, "lists.zip"),
+                (DateTime.Today.ToString("yyyy-MM-dd") + "_FTC_Full.txt", "864,5551234\n864,5550000\n"));
+
+            await DncListUtitilities.ImportList(false, zip, true);
+
+            Assert.Equal(Status.DoNotCallFtc, PelvoLinDncEngine.Default.GetPhoneNumberStatus("8645551234"));
+            Assert.Equal(Status.Ok, PelvoLinDncEngine.Default.GetPhoneNumberStatus("8645551111"));
+            Assert.False(File.Exists(zip));
+        }
+    }
+}

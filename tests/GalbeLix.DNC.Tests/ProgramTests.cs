@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
+using System.Linq;
 using GalbeLix.DNC.UI;
+using GalbeLix.DNC.UI.Logging;
 using GalbeLix.DoNotCallListRegistryCheck.DNCEngine;
 using Xunit;
 
@@ -66,6 +68,26 @@ namespace GalbeLix.DNC.Tests
             Assert.Equal(Status.DoNotCallFtc, PelvoLinDncEngine.Default.GetPhoneNumberStatus("8645551234"));
             Assert.Equal(Status.Ok, PelvoLinDncEngine.Default.GetPhoneNumberStatus("8645551111"));
             Assert.False(File.Exists(zip));
+        }
+
+        [Fact]
+        public void LoggerRecordsImportsAndScrubsAndDeletesALog()
+        {
+            var logger = new Logger(_folder);
+            logger.LogImport("GOVT", new[] { "864 imported successfully.", "803 imported successfully." });
+            logger.LogImport("CUSTOM", new string[0]);
+            logger.LogScrub("contacts.csv", 2, 5, 1, 0, 3);
+
+            Assert.Equal(2, logger.LoadImportLog().Rows.Count);
+            Assert.Equal("864 imported successfully.  803 imported successfully.  ", logger.LoadImportLog("GOVT").Rows.Cast<System.Data.DataRow>().Single()["STATUS"]);
+            Assert.Equal("", logger.LoadImportLog("CUSTOM").Rows.Cast<System.Data.DataRow>().Single()["STATUS"]);
+            var scrub = logger.LoadScrubLog().Rows.Cast<System.Data.DataRow>().Single();
+            Assert.Equal(new object[] { "contacts.csv", 2L, 5L, 1L, 0L, 3L },
+                new[] { "FILENAME", "NUM_DNC", "NUM_OK", "NUM_NOT_FOUND", "NUM_ERRORS", "NUM_INVALID" }.Select(c => scrub[c]));
+
+            logger.DeleteLog("IMPORT_LOG");
+            Assert.Equal(0, logger.LoadImportLog().Rows.Count);
+            Assert.Equal(1, logger.LoadScrubLog().Rows.Count);
         }
     }
 }

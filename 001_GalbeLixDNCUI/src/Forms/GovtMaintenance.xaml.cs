@@ -218,9 +218,9 @@ namespace GalbeLix.DNC.UI.Forms
 
         private void GovtListsGridOnPreviewKeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key == Key.Space)
+            if (e.Key == Key.Delete)
             {
-                // Space deletes the selection, still behind the confirmation prompt.
+                // The Delete key deletes the selection, still behind the confirmation prompt.
                 DeleteClicked(null,null);
             }
         }

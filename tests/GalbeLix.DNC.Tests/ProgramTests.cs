@@ -71,6 +71,31 @@ namespace GalbeLix.DNC.Tests
         }
 
         [Fact]
+        public void ListStatusIsNoneThenCurrentThenExpiredAsTheEngineCountsIt()
+        {
+            PelvoLinDncEngine.Default.SetConnection(Path.Combine(_folder, "data"));
+            ApplicationStatus.Default.UpdateListAge();
+            Assert.Equal(DncListStatus.NoListsFound, ApplicationStatus.Default.DncListStatus);
+
+            var importer = new FtcImporter(PelvoLinDncEngine.Default);
+            importer.Import(WriteList(DateTime.Today.ToString("yyyy-MM-dd") + "_FTC.txt"));
+            ApplicationStatus.Default.UpdateListAge();
+            Assert.Equal(DncListStatus.AllListsUpToDate, ApplicationStatus.Default.DncListStatus);
+
+            PelvoLinDncEngine.Default.SetConnection(Path.Combine(_folder, "old"));
+            importer.Import(WriteList(DateTime.Today.AddDays(-30).ToString("yyyy-MM-dd") + "_FTC.txt"));
+            ApplicationStatus.Default.UpdateListAge();
+            Assert.Equal(DncListStatus.NotAllListsUpToDate, ApplicationStatus.Default.DncListStatus);
+        }
+
+        private string WriteList(string name)
+        {
+            var path = Path.Combine(_folder, name);
+            File.WriteAllText(path, "864,5551234\n");
+            return path;
+        }
+
+        [Fact]
         public void LoggerRecordsImportsAndScrubsAndDeletesALog()
         {
             var logger = new Logger(_folder);

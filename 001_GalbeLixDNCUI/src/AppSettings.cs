@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Threading.Tasks;
+using GalbeLix.DoNotCallListRegistryCheck.DNCEngine;
 
 namespace GalbeLix.DNC.UI
 {
@@ -38,13 +39,17 @@ namespace GalbeLix.DNC.UI
             });
         }
 
+        /// <summary>
+        /// Writes the folder before it returns, so a caller on the UI thread stays on it, then hands
+        /// the folder to the engine and refreshes the list status, as the main window's start does.
+        /// </summary>
         public Task SaveSettingsAsync(string path)
         {
-            return Task.Run(() =>
-            {
-                Directory.CreateDirectory(SettingsFolder);
-                File.WriteAllText(SettingsFile, path);
-            });
+            Directory.CreateDirectory(SettingsFolder);
+            File.WriteAllText(SettingsFile, path);
+            PelvoLinDncEngine.Default.SetConnection(path);
+            ApplicationStatus.Default.UpdateListAge();
+            return Task.CompletedTask;
         }
     }
 }

@@ -19,8 +19,8 @@ namespace GalbeLix.Compression.Zip
             // Extraction runs first. If any entry throws, no list is returned.
             Extract(sourceFile, destinationPath);
             List<string> fileList = new List<string>();
-            var zip = new ZipFile(sourceFile);
-
+            // The archive is closed after its entries are read, so the source can be deleted.
+            using (var zip = new ZipFile(sourceFile))
             foreach (ZipEntry entry in GetZipFiles(zip))
             {
                 if (!entry.IsDirectory)
@@ -67,8 +67,7 @@ namespace GalbeLix.Compression.Zip
         private void Extract(String zipFileName, String destinationPath)
         {
             var fileInfo = new FileInfo(zipFileName);
-            ZipFile zip = new ZipFile(zipFileName);
-
+            using (ZipFile zip = new ZipFile(zipFileName))
             foreach (ZipEntry entry in GetZipFiles(zip))
             {
                 if (!entry.IsDirectory)

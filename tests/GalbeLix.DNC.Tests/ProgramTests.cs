@@ -29,16 +29,23 @@ namespace GalbeLix.DNC.Tests
         }
 
         [Fact]
-        public async Task AppSettingsSavesAFolderAndReadsItBackAndAMissingFolderIsNotOk()
+        public async Task AppSettingsSavesAFolderHandsItToTheEngineAndAMissingFolderIsNotOk()
         {
             Assert.False((await AppSettings.Default.GetDatabasePathAsync()).ok);
+            var data = Path.Combine(_folder, "data");
+            PelvoLinDncEngine.Default.SetConnection(data);
+            new FtcImporter(PelvoLinDncEngine.Default).Import(WriteList(DateTime.Today.ToString("yyyy-MM-dd") + "_FTC.txt"));
+            PelvoLinDncEngine.Default.SetConnection(Path.Combine(_folder, "old"));
+            ApplicationStatus.Default.UpdateListAge();
 
-            await AppSettings.Default.SaveSettingsAsync(_folder);
-            Assert.Equal((true, _folder), await AppSettings.Default.GetDatabasePathAsync());
+            // Settings' OK closes its window after this call, so the write is done before it returns.
+            Assert.Equal(TaskStatus.RanToCompletion, AppSettings.Default.SaveSettingsAsync(data).Status);
+            Assert.Equal((true, data), await AppSettings.Default.GetDatabasePathAsync());
+            Assert.Equal(Status.DoNotCallFtc, PelvoLinDncEngine.Default.GetPhoneNumberStatus("8645551234"));
+            Assert.Equal(DncListStatus.AllListsUpToDate, ApplicationStatus.Default.DncListStatus);
 
-            var missing = Path.Combine(_folder, "missing");
-            await AppSettings.Default.SaveSettingsAsync(missing);
-            Assert.Equal((false, missing), await AppSettings.Default.GetDatabasePathAsync());
+            Directory.Delete(data, true);
+            Assert.Equal((false, data), await AppSettings.Default.GetDatabasePathAsync());
         }
 
         [Fact]

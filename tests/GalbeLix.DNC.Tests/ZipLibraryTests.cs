@@ -45,6 +45,8 @@ namespace GalbeLix.DNC.Tests
             Assert.Equal(2, files.Length);
             Assert.Equal("a", File.ReadAllText(files[0]));
             Assert.Equal("b", File.ReadAllText(files[1]));
+            // Both ZipFiles are closed, so the source can be deleted after an import.
+            new FileStream(zip, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
         }
 
         [Fact]

@@ -154,6 +154,12 @@ namespace GalbeLix.DNC.UI.Forms
             }
         }
 
+        private void ResetAllListsClicked(object sender, RoutedEventArgs e)
+        {
+            CustomListsGrid.SelectAllCells();
+            DeleteListClicked(sender, e);
+        }
+
         private void SelectAllMenuItemClicked(object sender, RoutedEventArgs e)
         {
             CustomListsGrid.SelectAllCells();

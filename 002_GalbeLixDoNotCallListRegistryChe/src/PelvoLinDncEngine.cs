@@ -118,8 +118,8 @@ namespace GalbeLix.DoNotCallListRegistryCheck.DNCEngine
                         Remove(record.PhoneNumber, ref listOfDncPhoneNumbers);
                     }
 
-                // The list is sorted again because Add appends at the end, and the binary search
-                // in Add needs sorted order to find duplicates.
+                // Add keeps the list sorted, so its binary search finds duplicates; the sort
+                // leaves that order as it is.
                 listOfDncPhoneNumbers.Sort(delegate(string x, string y) { return x.CompareTo(y); });
             }
 
@@ -191,7 +191,7 @@ namespace GalbeLix.DoNotCallListRegistryCheck.DNCEngine
                     File.Delete(Path.Combine(areaCodePath, CompanyListName));
 
             // The area code folder is removed only once neither list is left in it.
-            if (Directory.GetFiles(areaCodePath).Length == 0) Directory.Delete(areaCodePath);
+            if (Directory.Exists(areaCodePath) && Directory.GetFiles(areaCodePath).Length == 0) Directory.Delete(areaCodePath);
         }
 
         public bool IsPhoneNumberValid(string phoneNumber)
@@ -592,9 +592,11 @@ namespace GalbeLix.DoNotCallListRegistryCheck.DNCEngine
 
         private void Add(string localPhoneNumber, ref List<string> dncList)
         {
-            if (dncList.BinarySearch(localPhoneNumber) >= 0) return;
+            var index = dncList.BinarySearch(localPhoneNumber);
+            if (index >= 0) return;
 
-            dncList.Add(localPhoneNumber);
+            // Inserting at the complement of the search result keeps the list sorted.
+            dncList.Insert(~index, localPhoneNumber);
         }
 
         private void Remove(string localPhoneNumber, ref List<string> dncList)

@@ -48,7 +48,7 @@ namespace GalbeLix.DNC.Tests
             Assert.Equal(new[] { "5550000", "5551234" }, Engine.GetDncNumbers("864", ListType.Ftc));
             Assert.Equal(DateTime.Today, Engine.GetListDate("864", ListType.Ftc));
 
-            ImportGovernmentList(Today + "_FTC_Update.txt", "8645551111,2014-09-22,A", "8645551234,2014-09-22,D");
+            ImportGovernmentList(Today + "_FTC_Update.txt", "8645551111,2014-09-22,A", "8645551111,2014-09-22,A", "8645551234,2014-09-22,D");
             Assert.Equal(new[] { "5550000", "5551111" }, Engine.GetDncNumbers("864", ListType.Ftc));
 
             ImportGovernmentList("2014-09-08_FTC_Full.txt", "864,5557777");

@@ -24,8 +24,9 @@ namespace System.Data.OleDb
 
         public OleDbConnection(string connectionString)
         {
-            _dataSource = Regex.Match(connectionString, "Data Source=([^;]*)").Groups[1].Value;
-            _isExcel = connectionString.Contains("Extended Properties=Excel");
+            var builder = new Common.DbConnectionStringBuilder { ConnectionString = connectionString };
+            _dataSource = (string)builder["Data Source"];
+            _isExcel = builder.ContainsKey("Extended Properties");
         }
 
         public void Open()

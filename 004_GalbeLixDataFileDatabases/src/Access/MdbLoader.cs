@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.Common;
 using System.Data.OleDb;
 using Microsoft.HockeyApp;
 
@@ -26,8 +27,7 @@ namespace GalbeLix.Data.FileDatabases.Access
         /// </summary>
         public string[] GetMdbTables(string path, string password)
         {
-            var constr = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + path + ";Jet OLEDB:Database Password=" +
-                         password + ";";
+            var constr = new DbConnectionStringBuilder { { "Provider", "Microsoft.ACE.OLEDB.12.0" }, { "Data Source", path }, { "Jet OLEDB:Database Password", password } }.ConnectionString;
 
             OleDbConnection objConn = null;
             DataTable dt = null;
@@ -90,8 +90,7 @@ namespace GalbeLix.Data.FileDatabases.Access
         {
             var conn =
                 new OleDbConnection(
-                    "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + path + ";Jet OLEDB:Database Password=" + password +
-                    ";");
+                    new DbConnectionStringBuilder { { "Provider", "Microsoft.ACE.OLEDB.12.0" }, { "Data Source", path }, { "Jet OLEDB:Database Password", password } }.ConnectionString);
 
             try
             {
@@ -127,8 +126,7 @@ namespace GalbeLix.Data.FileDatabases.Access
         {
             var conn =
                   new OleDbConnection(
-                      "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + path + ";Jet OLEDB:Database Password=" + password +
-                      ";");
+                      new DbConnectionStringBuilder { { "Provider", "Microsoft.ACE.OLEDB.12.0" }, { "Data Source", path }, { "Jet OLEDB:Database Password", password } }.ConnectionString);
 
             try
             {

@@ -84,7 +84,7 @@ namespace GalbeLix.Data.FileDatabases.CSV
             int i = 0;
             foreach (DataColumn column in _data.Columns)
             {
-                Result += string.Format("\"{0}\"", column.ColumnName);
+                Result += string.Format("\"{0}\"", column.ColumnName.Replace("\"", "\"\""));
                 i++;
                 if (i < _data.Columns.Count)
                     Result += _delimiter;

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.Common;
 using System.Data.OleDb;
 using Microsoft.HockeyApp;
 
@@ -79,7 +80,7 @@ namespace GalbeLix.Data.FileDatabases.Excel
 
             var conn =
                 new OleDbConnection(
-                    "Provider="+ providerString+";Data Source=" + path + ";Extended Properties=Excel " + providerVersion + ";");
+                    new DbConnectionStringBuilder { { "Provider", providerString }, { "Data Source", path }, { "Extended Properties", "Excel " + providerVersion } }.ConnectionString);
 
             try
             {
@@ -124,7 +125,7 @@ namespace GalbeLix.Data.FileDatabases.Excel
 
             var conn =
                 new OleDbConnection(
-                    "Provider="+ providerString+";Data Source=" + path + ";Extended Properties=Excel " + providerVersion + ";");
+                    new DbConnectionStringBuilder { { "Provider", providerString }, { "Data Source", path }, { "Extended Properties", "Excel " + providerVersion } }.ConnectionString);
 
             try
             {
@@ -171,7 +172,7 @@ namespace GalbeLix.Data.FileDatabases.Excel
             try
             {
                 // Connection String.
-                objConn = new OleDbConnection("Provider="+ providerString+";Data Source=" + excelFile + ";Extended Properties=Excel " + providerVersion + ";");
+                objConn = new OleDbConnection(new DbConnectionStringBuilder { { "Provider", providerString }, { "Data Source", excelFile }, { "Extended Properties", "Excel " + providerVersion } }.ConnectionString);
 
                 // Open connection with the database.
                 objConn.Open();

@@ -12,10 +12,13 @@ namespace GalbeLix.DNC.UI.Code
         /// </summary>
         public static async Task<bool> IsUpdateable()
         {
-            var version = Version.Parse(await new HttpClient().GetStringAsync("https://updates.example/dnclrc.version.txt"));
-            var appVersion = Version.Parse(AppSettings.Version);
+            using (var client = new HttpClient())
+            {
+                var version = Version.Parse(await client.GetStringAsync("https://updates.example/dnclrc.version.txt"));
+                var appVersion = Version.Parse(AppSettings.Version);
 
-            return version.CompareTo(appVersion) > 0;
+                return version.CompareTo(appVersion) > 0;
+            }
         }
     }
 }

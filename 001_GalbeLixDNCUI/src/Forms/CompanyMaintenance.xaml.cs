@@ -138,9 +138,15 @@ namespace GalbeLix.DNC.UI.Forms
                         }
 
                         // The refresh runs on a pool thread once every delete has finished, which
-                        // is why FillList goes through the dispatcher.
+                        // is why FillList goes through the dispatcher. A failed delete is reported
+                        // there too, as the catch below cannot see it.
                         Task.WhenAll(tasks).ContinueWith(t =>
                         {
+                            if (t.IsFaulted)
+                            {
+                                HockeyClient.Current.TrackException(t.Exception);
+                                new Error(t.Exception.InnerException.Message, ErrorType.Severe).Display();
+                            }
                             FillList();
                         });
                     }
@@ -212,10 +218,18 @@ namespace GalbeLix.DNC.UI.Forms
                         });
                 }
 
-                var writer = new CsvWriter(exportDt, ',', dialog.FileName);
+                try
+                {
+                    var writer = new CsvWriter(exportDt, ',', dialog.FileName);
 
-                // Awaiting the write keeps the window responsive during a large export.
-                await writer.WriteAsync();
+                    // Awaiting the write keeps the window responsive during a large export.
+                    await writer.WriteAsync();
+                }
+                catch (Exception ex)
+                {
+                    HockeyClient.Current.TrackException(ex);
+                    new Error(ex.Message, ErrorType.Severe).Display();
+                }
             }
         }
     }

@@ -182,17 +182,18 @@ namespace GalbeLix.DNC.UI.Forms
             importer.PhoneNumberList = records;
             try
             {
-                // The continuation is an async lambda. The outer await completes once that lambda
-                // reaches its first await, so the finally below can run before logging and the
-                // status dialog.
+                // The continuation is an async lambda that runs on the UI thread. Unwrap makes the
+                // outer await wait for the whole lambda, so the finally below runs after logging
+                // and the status dialog.
                 await Task.Run(importer.Import).ContinueWith(async t =>
                 {
                     // Flatten collapses nested AggregateExceptions into one for tracking.
                     if (t.IsFaulted)
                         HockeyClient.Current.TrackException(t.Exception.Flatten());
-                    // On a fault or cancel, nothing is logged or shown and the window stays open.
+                    // On a fault or cancel, nothing is logged and the window stays open; awaiting
+                    // the task rethrows the fault to the catch below, which shows it.
                     if (t.IsFaulted || t.IsCanceled)
-                        return;
+                        await t;
 
                     sw.Stop();
                     var dbPath = await AppSettings.Default.GetDatabasePathAsync();
@@ -231,7 +232,7 @@ namespace GalbeLix.DNC.UI.Forms
                             Close();
                         });
                     }
-                });
+                }, TaskScheduler.FromCurrentSynchronizationContext()).Unwrap();
             }
             catch (Exception ex)
             {

@@ -112,7 +112,15 @@ namespace GalbeLix.DNC.UI.Forms
                         // raised while logging.
                         Task.WhenAll(tasks).ContinueWith(t =>
                         {
-                            var logger = new Logger(AppSettings.Default.GetDatabasePathAsync().Result.Item2);
+                            var dbPath = AppSettings.Default.GetDatabasePathAsync().Result;
+                            // Item1 reports whether a path was found, and Item2 is the path.
+                            if (!dbPath.Item1)
+                            {
+                                new Error("The database path could not be found", ErrorType.Severe).Display();
+                                return;
+                            }
+
+                            var logger = new Logger(dbPath.Item2);
                             try
                             {
                                 logger.LogImport("GOVT", PelvoLinDncEngine.Default.GetStatusData());
@@ -178,10 +186,16 @@ namespace GalbeLix.DNC.UI.Forms
                         }
 
                         // This is not awaited. The grid and list age refresh once every delete has
-                        // ended, whether or not any failed.
+                        // ended, whether or not any failed; a failure is reported there, as the
+                        // catch below cannot see it.
                         Task.WhenAll(tasks)
                             .ContinueWith(t =>
                             {
+                                if (t.IsFaulted)
+                                {
+                                    HockeyClient.Current.TrackException(t.Exception);
+                                    new Error(t.Exception.InnerException.Message, ErrorType.Severe).Display();
+                                }
                                 FillGridView();
                                 ApplicationStatus.Default.UpdateListAge();
                             });

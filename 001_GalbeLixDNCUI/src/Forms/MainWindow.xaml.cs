@@ -340,45 +340,58 @@ namespace GalbeLix.DNC.UI.Forms
 
             if (update == MessageBoxResult.Yes)
             {
-                var client = new HttpClient();
-                var stream = await client.GetStreamAsync("https://software-vendor.example/install-dnclrc5.exe");
-                var pathResults = await AppSettings.Default.GetDatabasePathAsync();
-
-                if (!pathResults.ok)
-                {
-                    new Error("Could not save installation file", ErrorType.Severe).Display();
-                    return;
-                }
-
-                var tempFile = Path.GetTempFileName();
-                var tempPath = Path.Combine(pathResults.path, tempFile).Replace(".tmp",".exe");
-
-                using (var fileStream = File.Create(tempPath))
-                {
-                    await stream.CopyToAsync(fileStream);
-                }
-
-                System.Diagnostics.Process.Start("wmic","product where name=\"Do Not Call List Registry Check 5\" call uninstall").WaitForExit();
-
                 try
                 {
-                    System.Diagnostics.Process.Start(tempPath);
-                    Close();
-                }
-                catch (Exception generalException)
-                {
-                    HockeyClient.Current.TrackException(generalException);
-                }
-                finally
-                {
+                    var client = new HttpClient();
+                    var stream = await client.GetStreamAsync("https://software-vendor.example/install-dnclrc5.exe");
+                    var pathResults = await AppSettings.Default.GetDatabasePathAsync();
+
+                    if (!pathResults.ok)
+                    {
+                        new Error("Could not save installation file", ErrorType.Severe).Display();
+                        return;
+                    }
+
+                    var tempFile = Path.GetTempFileName();
+                    var tempPath = Path.Combine(pathResults.path, tempFile).Replace(".tmp",".exe");
+                    File.Delete(tempFile);
+
+                    using (client)
+                    using (stream)
+                    using (var fileStream = File.Create(tempPath))
+                    {
+                        await stream.CopyToAsync(fileStream);
+                    }
+
+                    System.Diagnostics.Process.Start("wmic","product where name=\"Do Not Call List Registry Check 5\" call uninstall").WaitForExit();
+
                     try
                     {
-                        File.Delete(tempPath);
+                        System.Diagnostics.Process.Start(tempPath);
+                        Close();
                     }
                     catch (Exception generalException)
                     {
                         HockeyClient.Current.TrackException(generalException);
+                        new Error("The new version could not be started.  Please download and install it again.", ErrorType.Severe).Display();
                     }
+                    finally
+                    {
+                        try
+                        {
+                            File.Delete(tempPath);
+                        }
+                        catch (Exception generalException)
+                        {
+                            HockeyClient.Current.TrackException(generalException);
+                        }
+                    }
+                }
+                catch (Exception generalException)
+                {
+                    // A failed download or save reaches the user instead of ending the program.
+                    HockeyClient.Current.TrackException(generalException);
+                    new Error("The update could not be installed.  Please try again later.", ErrorType.Severe).Display();
                 }
             }
         }

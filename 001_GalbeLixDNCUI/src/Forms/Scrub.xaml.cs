@@ -123,11 +123,12 @@ namespace GalbeLix.DNC.UI.Forms
           
             try
             {
-                // The scrub runs off the UI thread. The grid's ItemsSource can only be replaced
-                // through the Dispatcher.
+                // The scrub runs off the UI thread, so the grid's table is read here first. The
+                // grid's ItemsSource can only be replaced through the Dispatcher.
+                var tableData = TableData;
                 await Task.Run(async () =>
                 {
-                    var results = PelvoLinDncEngine.Default.Scrub(TableData, defaultAreaCode, areaCodeColumn, phoneNumberColumn, options, out var s);
+                    var results = PelvoLinDncEngine.Default.Scrub(tableData, defaultAreaCode, areaCodeColumn, phoneNumberColumn, options, out var s);
                     DataView data = results.DefaultView;
 
                     await Dispatcher.InvokeAsync(() => ContactDataGrid.ItemsSource = data);
@@ -161,12 +162,11 @@ namespace GalbeLix.DNC.UI.Forms
             DateTime end = DateTime.Now;
             TimeSpan totalTime = end.Subtract(start);
 
-            Logger logger = new Logger((await AppSettings.Default.GetDatabasePathAsync()).Item2);
-
-            // A logging failure is shown only as a warning. The statistics still appear and Save
-            // is still enabled.
+            // A logging failure, a missing data folder among them, is shown only as a warning. The
+            // statistics still appear and Save is still enabled.
             try
             {
+                Logger logger = new Logger((await AppSettings.Default.GetDatabasePathAsync()).Item2);
                 logger.LogScrub(Path.GetFileName(InputFileHelper.FilePath), stats.Found, stats.NotFound, stats.NoList, stats.Errors, stats.InvalidPhoneNumbers);
             }
             catch (Exception ex)

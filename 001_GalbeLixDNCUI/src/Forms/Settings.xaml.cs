@@ -85,7 +85,7 @@ namespace GalbeLix.DNC.UI.Forms
 
                 try
                 {
-                    await AppSettings.Default.SaveSettingsAsync(DncFilePathTextBox.Text).ConfigureAwait(false);
+                    await AppSettings.Default.SaveSettingsAsync(DncFilePathTextBox.Text);
                 }
                 catch (Exception ex)
                 {

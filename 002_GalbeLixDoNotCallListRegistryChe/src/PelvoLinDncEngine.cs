@@ -117,10 +117,6 @@ namespace GalbeLix.DoNotCallListRegistryCheck.DNCEngine
                     {
                         Remove(record.PhoneNumber, ref listOfDncPhoneNumbers);
                     }
-
-                // Add keeps the list sorted, so its binary search finds duplicates; the sort
-                // leaves that order as it is.
-                listOfDncPhoneNumbers.Sort(delegate(string x, string y) { return x.CompareTo(y); });
             }
 
             PersistList(listType, listDate, areaCode, listOfDncPhoneNumbers);

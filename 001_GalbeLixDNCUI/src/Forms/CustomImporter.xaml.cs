@@ -187,13 +187,9 @@ namespace GalbeLix.DNC.UI.Forms
                 // and the status dialog.
                 await Task.Run(importer.Import).ContinueWith(async t =>
                 {
-                    // Flatten collapses nested AggregateExceptions into one for tracking.
-                    if (t.IsFaulted)
-                        HockeyClient.Current.TrackException(t.Exception.Flatten());
-                    // On a fault or cancel, nothing is logged and the window stays open; awaiting
-                    // the task rethrows the fault to the catch below, which shows it.
-                    if (t.IsFaulted || t.IsCanceled)
-                        await t;
+                    // On a fault or cancel, awaiting the task rethrows it to the catch below, which
+                    // tracks and shows it; nothing is logged and the window stays open.
+                    await t;
 
                     sw.Stop();
                     var dbPath = await AppSettings.Default.GetDatabasePathAsync();

@@ -41,23 +41,16 @@ namespace GalbeLix.DNC.UI.Controls
         {
             get
             {
-                System.Reflection.Assembly assembly;
                 // Each image is resolved against this assembly's simple name, so the PNG files
                 // must be built as resources of this assembly.
                 switch (_status)
                 {
                     case DncListStatus.NoListsFound:
-                        assembly = System.Reflection.Assembly.GetExecutingAssembly();
-                        var assemblyName = assembly.GetName().Name;
-                        return ImageUtilities.GetImageSourceFromResource(assemblyName, "Resources/info.png");
+                        return ImageUtilities.GetImageSourceFromResource(Assembly.GetExecutingAssembly().GetName().Name, "Resources/info.png");
                     case DncListStatus.AllListsUpToDate:
-                        assembly = System.Reflection.Assembly.GetExecutingAssembly();
-                        assemblyName = assembly.GetName().Name;
-                        return ImageUtilities.GetImageSourceFromResource(assemblyName, "Resources/hand_thumbsup.png");
+                        return ImageUtilities.GetImageSourceFromResource(Assembly.GetExecutingAssembly().GetName().Name, "Resources/hand_thumbsup.png");
                     case DncListStatus.NotAllListsUpToDate:
-                        assembly = System.Reflection.Assembly.GetExecutingAssembly();
-                        assemblyName = assembly.GetName().Name;
-                        return ImageUtilities.GetImageSourceFromResource(assemblyName, "Resources/hand_thumbsdown.png");
+                        return ImageUtilities.GetImageSourceFromResource(Assembly.GetExecutingAssembly().GetName().Name, "Resources/hand_thumbsdown.png");
                     default:
                         // Reached when a DncListStatus member is added without a matching icon
                         // here.

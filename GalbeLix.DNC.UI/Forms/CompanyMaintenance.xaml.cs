@@ -174,7 +174,7 @@ namespace GalbeLix.DNC.UI.Forms
         private void CustomListsGridSelectedCellsChanged(object sender, SelectedCellsChangedEventArgs e)
         {
             // Enable the delete menu option only if a cell is selected
-            ((MenuItem) ((ContextMenu) CustomListsGrid.ContextMenu).Items[1]).IsEnabled = CustomListsGrid.SelectedCells.Count > 0;
+            ((MenuItem) CustomListsGrid.ContextMenu.Items[1]).IsEnabled = CustomListsGrid.SelectedCells.Count > 0;
         }
 
         private void CustomListsGridOnPreviewKeyDown(object sender, KeyEventArgs e)

@@ -61,10 +61,9 @@ namespace GalbeLix.DNC.UI.Forms
             var records = new System.Collections.Generic.List<string>();
             var stopRunning = false;
             DataTable allResultsTable = null;
-            await System.Threading.Tasks.Task.Run(() =>
+            await Task.Run(() =>
             {
                 string phoneNumber;
-                int numberCount;
                 try
                 {
                     if (InputFileHelper.FileType == FileType.Csv)
@@ -124,7 +123,6 @@ namespace GalbeLix.DNC.UI.Forms
                 });
 
                 phoneNumber = "";
-                numberCount = 0;
                 if (!stopRunning)
                 {
                     foreach (DataRow dr in allResultsTable.Rows)
@@ -148,7 +146,6 @@ namespace GalbeLix.DNC.UI.Forms
                             if (phoneNumber.Length == 10)
                             {
                                 records.Add(phoneNumber);
-                                numberCount = numberCount + 1;
                             }
                         }
                         else
@@ -162,7 +159,6 @@ namespace GalbeLix.DNC.UI.Forms
                                 if (phoneNumber.Length == 10)
                                 {
                                     records.Add(phoneNumber);
-                                    numberCount = numberCount + 1;
                                 }
                             }
                         }
@@ -193,15 +189,14 @@ namespace GalbeLix.DNC.UI.Forms
 
                     sw.Stop();
                     var dbPath = await AppSettings.Default.GetDatabasePathAsync();
-                    // Item1 reports whether a path was found, and Item2 is the path.
-                    if (!dbPath.Item1)
+                    if (!dbPath.ok)
                     {
                         new Error("The database path could not be found", ErrorType.Severe).Display();
                         IsProcessing = false;
                         return;
                     }
 
-                    var logger = new Logger(dbPath.Item2);
+                    var logger = new Logger(dbPath.path);
                     try
                     {
                         // "CUSTOM" tags this log entry apart from the "GOVT" government list

@@ -113,14 +113,13 @@ namespace GalbeLix.DNC.UI.Forms
                         Task.WhenAll(tasks).ContinueWith(t =>
                         {
                             var dbPath = AppSettings.Default.GetDatabasePathAsync().Result;
-                            // Item1 reports whether a path was found, and Item2 is the path.
-                            if (!dbPath.Item1)
+                            if (!dbPath.ok)
                             {
                                 new Error("The database path could not be found", ErrorType.Severe).Display();
                                 return;
                             }
 
-                            var logger = new Logger(dbPath.Item2);
+                            var logger = new Logger(dbPath.path);
                             try
                             {
                                 logger.LogImport("GOVT", PelvoLinDncEngine.Default.GetStatusData());
@@ -222,7 +221,7 @@ namespace GalbeLix.DNC.UI.Forms
         /// </summary>
         private void GovtListsGridSelectedCellsChanged(object sender, SelectedCellsChangedEventArgs e)
         {
-            ((MenuItem) ((ContextMenu)GovtListsGrid.ContextMenu).Items[1]).IsEnabled = GovtListsGrid.SelectedCells.Count > 0;
+            ((MenuItem) GovtListsGrid.ContextMenu.Items[1]).IsEnabled = GovtListsGrid.SelectedCells.Count > 0;
         }
 
         private void SelectAllMenuItemClicked(object sender, RoutedEventArgs e)

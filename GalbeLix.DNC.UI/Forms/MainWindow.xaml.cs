@@ -56,7 +56,7 @@ namespace GalbeLix.DNC.UI.Forms
                       };
         }
 
-        private readonly System.Windows.Media.SolidColorBrush _defaultStatusBrush = new SolidColorBrush(Colors.White);
+        private readonly SolidColorBrush _defaultStatusBrush = new SolidColorBrush(Colors.White);
         private Balloon _balloon;
         private IDncEngine Dncl => PelvoLinDncEngine.Default;
 
@@ -276,7 +276,7 @@ namespace GalbeLix.DNC.UI.Forms
 
         private void ScrubReportClicked(object sender, RoutedEventArgs e)
         {
-            new GalbeLix.DNC.UI.Forms.Reports.ScrubReport
+            new ScrubReport
             {
                 Owner = this
             }.ShowDialog();
@@ -284,17 +284,17 @@ namespace GalbeLix.DNC.UI.Forms
 
         private void NoAreaCodeListFoundExplanationLinkOnMouseEnter(object sender, MouseEventArgs e)
         {
-            var halp = NoAreaCodeListExplanationHelpBalloon;
+            var helpBalloon = NoAreaCodeListExplanationHelpBalloon;
             if (_balloon == null || !_balloon.IsLoaded)
             {
-                _balloon = new Balloon(halp, halp.Caption, halp.BalloonType, halp.MaxHeight, halp.MaxWidth, halp.AutoWidth, true, true, halp.Title);
+                _balloon = new Balloon(helpBalloon, helpBalloon.Caption, helpBalloon.BalloonType, helpBalloon.MaxHeight, helpBalloon.MaxWidth, helpBalloon.AutoWidth, true, true, helpBalloon.Title);
                 _balloon.Show();
             }
         }
 
         private void ManualClicked(object sender, RoutedEventArgs e)
         {
-            System.Diagnostics.Process.Start(System.IO.Path.Combine(Directory.GetCurrentDirectory(), "Help\\index.html"));
+            System.Diagnostics.Process.Start(Path.Combine(Directory.GetCurrentDirectory(), "Help\\index.html"));
         }
 
         private async void CheckForUpdatesClicked(object sender, RoutedEventArgs e)

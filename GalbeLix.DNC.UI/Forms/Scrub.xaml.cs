@@ -166,7 +166,7 @@ namespace GalbeLix.DNC.UI.Forms
             // statistics still appear and Save is still enabled.
             try
             {
-                Logger logger = new Logger((await AppSettings.Default.GetDatabasePathAsync()).Item2);
+                Logger logger = new Logger((await AppSettings.Default.GetDatabasePathAsync()).path);
                 logger.LogScrub(Path.GetFileName(InputFileHelper.FilePath), stats.Found, stats.NotFound, stats.NoList, stats.Errors, stats.InvalidPhoneNumbers);
             }
             catch (Exception ex)

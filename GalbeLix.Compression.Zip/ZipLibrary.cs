@@ -34,9 +34,9 @@ namespace GalbeLix.Compression.Zip
             return fileList.ToArray();
         }
 
-        private List<ZipEntry> GetZipFiles(ZipFile zipfil)
+        private List<ZipEntry> GetZipFiles(ZipFile zipFile)
         {
-            return Select<ZipEntry>(zipfil.GetEnumerator()).ToList();
+            return Select<ZipEntry>(zipFile.GetEnumerator()).ToList();
         }
 
         /// <summary>
@@ -84,7 +84,7 @@ namespace GalbeLix.Compression.Zip
                         try
                         {
                             int size = 7168;
-                            byte[] data = new byte[7168];
+                            byte[] data = new byte[size];
                             while ((size = zipStream.Read(data, 0, size)) > 0)
                             {
                                 streamWriter.Write(data, 0, size);

@@ -32,15 +32,12 @@ namespace GalbeLix.Data.FileDatabases.Excel
         /// </summary>
         private string GetProviderString(OfficeProvider provider)
         {
-            string prevStr = "";
             if (provider == OfficeProvider.Office12)
             {
-                prevStr = "Microsoft.ACE.OLEDB.12.0";
-                return prevStr;
+                return "Microsoft.ACE.OLEDB.12.0";
             }
 
-            prevStr = "Microsoft.Jet.OLEDB.4.0";
-            return prevStr;
+            return "Microsoft.Jet.OLEDB.4.0";
         }
 
         /// <summary>
@@ -49,15 +46,12 @@ namespace GalbeLix.Data.FileDatabases.Excel
         /// </summary>
         private string GetProviderVersion(OfficeProvider provider)
         {
-            string prevStr = "";
             if (provider == OfficeProvider.Office12)
             {
-                prevStr = "12.0";
-                return prevStr;
+                return "12.0";
             }
 
-            prevStr = "8.0";
-            return prevStr;
+            return "8.0";
         }
 
         // Sheet names cannot contain brackets, so removing them keeps the name inside its brackets.
@@ -72,9 +66,6 @@ namespace GalbeLix.Data.FileDatabases.Excel
         /// </summary>
         public void Load(string path, string sheet, OfficeProvider provider)
         {
-            var dir = System.IO.Path.GetDirectoryName(path);
-            var file = System.IO.Path.GetFileName(path);
-
             var providerString = GetProviderString(provider);
             var providerVersion = GetProviderVersion(provider);
 
@@ -117,9 +108,6 @@ namespace GalbeLix.Data.FileDatabases.Excel
         /// </summary>
         public void Load(string path, string sheet, int top, OfficeProvider provider)
         {
-            System.IO.Path.GetDirectoryName(path);
-            System.IO.Path.GetFileName(path);
-
             var providerString = GetProviderString(provider);
             var providerVersion = GetProviderVersion(provider);
 

@@ -270,8 +270,6 @@ namespace GalbeLix.DoNotCallListRegistryCheck.DNCEngine
             if (listType == ListType.Company)
                 throw new Exception("Company lists do not expire.");
 
-            var listDate = GetListDate(areaCode, listType);
-
             if (listType == ListType.Ftc)
             {
                 var lastListDate = GetListDate(areaCode, listType);
@@ -429,7 +427,7 @@ namespace GalbeLix.DoNotCallListRegistryCheck.DNCEngine
             return output;
         }
 
-        public int MaxListAge { get; } = 30;
+        public int MaxListAge { get; } = FtcListMaxAge;
 
         /// <summary>
         ///     This sets the repository path.
